@@ -258,24 +258,19 @@ namespace UnityEngine
             }
         }
 
-        // As an orthographic camera looks: straight ahead along z from the pixel's world point.
+        // The pixel's world point, on the camera's plane
         public Ray ScreenPointToRay(Vector3 pixel)
         {
             float unit = 2f * orthographicSize / screenHeight;
             Vector3 c = gameObject.transform.position;
-            return new Ray(new Vector3(c.x + (pixel.x - screenWidth / 2f) * unit, c.y + (pixel.y - screenHeight / 2f) * unit, c.z), new Vector3(0f, 0f, 1f));
+            return new Ray { origin = new Vector3(c.x + (pixel.x - screenWidth / 2f) * unit, c.y + (pixel.y - screenHeight / 2f) * unit, c.z) };
         }
     }
 
+    // An orthographic camera's ray: from its origin straight ahead along z
     public struct Ray
     {
         public Vector3 origin;
-        public Vector3 direction;
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction;
-        }
     }
 
     public struct RaycastHit
