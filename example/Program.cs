@@ -24,7 +24,7 @@ public static class Program
         {
             string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int frames = 1;
-            if (w.Length == 0) { }
+            if (w.Length == 0) { } // an empty line: one frame
             else if (w[0] == "wait") frames = (int)Math.Round(Number(w[1]) / frame);
             else if (w[0] == "click") Input.PressMouse(Number(w[1]), Number(w[2]));
             else if (w[0] == "touch") Input.BeginTouch(Number(w[1]), Number(w[2]));

@@ -290,7 +290,7 @@ namespace UnityEngine
             {
                 BoxCollider box = go.GetComponent<BoxCollider>();
                 SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
-                if (!go.activeSelf || box == null || sr == null || sr.sprite == null) continue;
+                if (!go.activeSelf || box == null || sr == null) continue;
                 Sprite sp = sr.sprite;
                 Transform t = go.transform;
                 float w = sp.rect.width / sp.pixelsPerUnit * t.localScale.x;
