@@ -59,6 +59,14 @@ public class GameTests
         Click(394, 931);
     }
 
+    // Restarts and runs to the first tick: the first figure, at 0 4.8, with the next tick 16 frames on
+    static GameObject FirstFigure()
+    {
+        Restart();
+        Frames(firstTick);
+        return Fig();
+    }
+
     // The figure just come, the highest on the panel (figures are named by number; the heap is at x 100)
     static GameObject Fig()
     {
@@ -154,9 +162,7 @@ public class GameTests
     [Fact]
     public void KeysAndZonesMoveTheFigureWithinThePanel()
     {
-        Restart();
-        Frames(firstTick);
-        GameObject fig = Fig();
+        GameObject fig = FirstFigure();
         Key(KeyCode.LeftArrow);
         Assert.Equal(-0.2f, fig.transform.position.x);
         Key(KeyCode.RightArrow);
@@ -181,8 +187,7 @@ public class GameTests
     [Fact]
     public void PlacedFigureBlocksMovingAndTurningBesideIt()
     {
-        Restart();
-        Frames(firstTick);
+        FirstFigure();
         Place(4);
         GameObject fig = Fig();
         for (int i = 0; i < 10; i++)
@@ -199,9 +204,7 @@ public class GameTests
     [Fact]
     public void UpAndTheRotateZoneTurnTheFigureUnlessItWouldLeaveThePanel()
     {
-        Restart();
-        Frames(firstTick);
-        GameObject fig = Fig();
+        GameObject fig = FirstFigure();
         Key(KeyCode.UpArrow);
         Assert.Equal(90f, fig.transform.eulerAngles.z);
         Click(270, 600);
@@ -218,9 +221,7 @@ public class GameTests
     [Fact]
     public void DownAndTheDropZoneDropTheFigure()
     {
-        Restart();
-        Frames(firstTick);
-        GameObject fig = Fig();
+        GameObject fig = FirstFigure();
         Key(KeyCode.DownArrow);
         Assert.Equal(4f, fig.transform.position.y);
         Click(270, 96);
@@ -230,9 +231,7 @@ public class GameTests
     [Fact]
     public void FiguresLandOnTheFloorAndOnEachOther()
     {
-        Restart();
-        Frames(firstTick);
-        GameObject first = Fig();
+        GameObject first = FirstFigure();
         Drop();
         GameObject second = Fig();
         Drop();
@@ -244,8 +243,7 @@ public class GameTests
     [Fact]
     public void FullBottomRowMovesTheStackDownAndReusesFiguresUnderThePanel()
     {
-        Restart();
-        Frames(firstTick);
+        FirstFigure();
         GameObject[] row = new GameObject[11];
         for (int column = 0; column < 11; column++)
         {
@@ -269,8 +267,7 @@ public class GameTests
     [Fact]
     public void GameOverStopsTheFigureAndKeysUntilRestart()
     {
-        Restart();
-        Frames(firstTick);
+        FirstFigure();
         for (int i = 0; i < 6; i++)
         {
             Drop();
@@ -294,8 +291,7 @@ public class GameTests
     [Fact]
     public void TicksQuickenAndTheHundredthFigureWins()
     {
-        Restart();
-        Frames(firstTick);
+        FirstFigure();
         for (int i = 0; i < 11; i++)
         {
             Place(i);
