@@ -21,7 +21,7 @@ public class Init : MonoBehaviour
     private static readonly Vector3 beginCamera = new Vector3(0f, 0f, -10f);
     private static readonly Vector3 s = new Vector3(2.5f, 2.5f, 0f);
     private static readonly Vector3 startPosFig = new Vector3(0f, 4.8f, 0f);
-    private static readonly Vector3 heapPosFig = new Vector3(100f, speed1, 0f);
+    private static readonly Vector3 heapPosFig = new Vector3(100f, 10f, 0f);
     public static List<byte[]> LstCif = new List<byte[]> { Res.c0, Res.c1, Res.c2, Res.c3, Res.c4, Res.c5, Res.c6, Res.c7, Res.c8, Res.c9 };
     static ACL Ccount = null;
     static int count = 0;
@@ -296,7 +296,7 @@ public class Init : MonoBehaviour
                 c.l = Transpose(c.l as List<Vector2>);
             }
             Cfig.n = (int)Cfig.n + 90;
-            (Cfig.k as GameObject).transform.Rotate(new Vector3(0f, 0f, 1f), speed9); // +90
+            (Cfig.k as GameObject).transform.Rotate(new Vector3(0f, 0f, 1f), 90f); // +90
 
         }
     }
