@@ -9,15 +9,15 @@ public class Init : MonoBehaviour
     private const float minXpanel = -2.2f;
     private const float maxXpanel = 2.2f;
     private const float minYpanel = -4.6f;
-    private const float speed1 = 10f;
-    private const float speed2 = 20f;
-    private const float speed3 = 30f;
-    private const float speed4 = 40f;
-    private const float speed5 = 50f;
-    private const float speed6 = 60f;
-    private const float speed7 = 70f;
-    private const float speed8 = 80f;
-    private const float speed9 = 90f;
+    private const float level1 = 10f;
+    private const float level2 = 20f;
+    private const float level3 = 30f;
+    private const float level4 = 40f;
+    private const float level5 = 50f;
+    private const float level6 = 60f;
+    private const float level7 = 70f;
+    private const float level8 = 80f;
+    private const float level9 = 90f;
     private static readonly Vector3 beginCamera = new Vector3(0f, 0f, -10f);
     private static readonly Vector3 s = new Vector3(2.5f, 2.5f, 0f);
     private static readonly Vector3 startPosFig = new Vector3(0f, 4.8f, 0f);
@@ -923,15 +923,15 @@ public class Init : MonoBehaviour
 
     static void Speed()
     {
-        if (count > speed9) speed = 0.1f;
-        else if (count > speed8) speed = 0.12f;
-        else if (count > speed7) speed = 0.16f;
-        else if (count > speed6) speed = 0.2f;
-        else if (count > speed5) speed = 0.25f;
-        else if (count > speed4) speed = 0.3f;
-        else if (count > speed3) speed = 0.35f;
-        else if (count > speed2) speed = 0.4f;
-        else if (count > speed1) speed = 0.45f;
+        if (count > level9) speed = 0.1f;
+        else if (count > level8) speed = 0.12f;
+        else if (count > level7) speed = 0.16f;
+        else if (count > level6) speed = 0.2f;
+        else if (count > level5) speed = 0.25f;
+        else if (count > level4) speed = 0.3f;
+        else if (count > level3) speed = 0.35f;
+        else if (count > level2) speed = 0.4f;
+        else if (count > level1) speed = 0.45f;
     }
 
     static void CreateLstStepCenterPanel()
