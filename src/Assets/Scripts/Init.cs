@@ -701,11 +701,11 @@ public class Init : MonoBehaviour
     static void CreateFig1()
     {
         ACL C = new ACL();
-        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(0f, d), new Vector2(-0.4f, -0.2f), new Vector2(0f, -0.2f), new Vector2(0.4f, -0.2f) } };
+        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(0f, 0.2f), new Vector2(-0.4f, -0.2f), new Vector2(0f, -0.2f), new Vector2(0.4f, -0.2f) } };
         C.C = new ACL() { t = "u", l = new List<Vector2> { new Vector2(-0.4f, 0f), new Vector2(0f, 0.4f), new Vector2(0.4f, 0f) } };
         C.C = new ACL() { t = "d", l = new List<Vector2> { new Vector2(-0.4f, -0.4f), new Vector2(0f, -0.4f), new Vector2(0.4f, -0.4f) } };
-        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.2f, d), new Vector2(-0.6f, -0.2f) } };
-        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(d, d), new Vector2(0.6f, -0.2f) } };
+        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.2f, 0.2f), new Vector2(-0.6f, -0.2f) } };
+        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(0.2f, 0.2f), new Vector2(0.6f, -0.2f) } };
         Cfig = FromHeap("f1", C);
 
     }
@@ -713,33 +713,33 @@ public class Init : MonoBehaviour
     static void CreateFig2()
     {
         ACL C = new ACL();
-        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(-0.4f, d), new Vector2(-0.4f, -0.2f), new Vector2(0f, -0.2f), new Vector2(0.4f, -0.2f) } };
+        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(-0.4f, 0.2f), new Vector2(-0.4f, -0.2f), new Vector2(0f, -0.2f), new Vector2(0.4f, -0.2f) } };
         C.C = new ACL() { t = "u", l = new List<Vector2> { new Vector2(-0.4f, 0.4f), new Vector2(0f, 0f), new Vector2(0.4f, 0f) } };
         C.C = new ACL() { t = "d", l = new List<Vector2> { new Vector2(-0.4f, -0.4f), new Vector2(0f, -0.4f), new Vector2(0.4f, -0.4f) } };
-        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.6f, d), new Vector2(-0.6f, -0.2f) } };
-        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(-0.2f, d), new Vector2(0.6f, -0.2f) } };
+        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.6f, 0.2f), new Vector2(-0.6f, -0.2f) } };
+        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(-0.2f, 0.2f), new Vector2(0.6f, -0.2f) } };
         Cfig = FromHeap("f2", C);
     }
 
     static void CreateFig3()
     {
         ACL C = new ACL();
-        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(-0.4f, -0.2f), new Vector2(0f, -0.2f), new Vector2(0.4f, -0.2f), new Vector2(0.4f, d) } };
+        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(-0.4f, -0.2f), new Vector2(0f, -0.2f), new Vector2(0.4f, -0.2f), new Vector2(0.4f, 0.2f) } };
         C.C = new ACL() { t = "u", l = new List<Vector2> { new Vector2(-0.4f, 0f), new Vector2(0f, 0f), new Vector2(0.4f, 0.4f) } };
         C.C = new ACL() { t = "d", l = new List<Vector2> { new Vector2(-0.4f, -0.4f), new Vector2(0f, -0.4f), new Vector2(0.4f, -0.4f) } };
-        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.6f, -0.2f), new Vector2(d, d) } };
-        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(0.6f, d), new Vector2(0.6f, -0.2f) } };
+        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.6f, -0.2f), new Vector2(0.2f, 0.2f) } };
+        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(0.6f, 0.2f), new Vector2(0.6f, -0.2f) } };
         Cfig = FromHeap("f3", C);
     }
 
     static void CreateFig4()
     {
         ACL C = new ACL();
-        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(0f, 0.6f), new Vector2(0f, d), new Vector2(0f, -0.2f), new Vector2(0f, -0.6f) } };
+        C.C = new ACL() { t = "c", l = new List<Vector2> { new Vector2(0f, 0.6f), new Vector2(0f, 0.2f), new Vector2(0f, -0.2f), new Vector2(0f, -0.6f) } };
         C.C = new ACL() { t = "u", l = new List<Vector2> { new Vector2(0f, 0.8f) } };
         C.C = new ACL() { t = "d", l = new List<Vector2> { new Vector2(0f, -0.8f) } };
-        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.2f, 0.6f), new Vector2(-0.2f, d), new Vector2(-0.2f, -0.2f), new Vector2(-0.2f, -0.6f) } };
-        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(d, 0.6f), new Vector2(d, d), new Vector2(d, -0.2f), new Vector2(d, -0.6f) } };
+        C.C = new ACL() { t = "l", l = new List<Vector2> { new Vector2(-0.2f, 0.6f), new Vector2(-0.2f, 0.2f), new Vector2(-0.2f, -0.2f), new Vector2(-0.2f, -0.6f) } };
+        C.C = new ACL() { t = "r", l = new List<Vector2> { new Vector2(0.2f, 0.6f), new Vector2(0.2f, 0.2f), new Vector2(0.2f, -0.2f), new Vector2(0.2f, -0.6f) } };
         Cfig = FromHeap("f4", C);
     }
 
