@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 public class Init : MonoBehaviour
 {
-    private const float d = 0.2f;
+    private const float step = 0.2f;
     private const int nPanelX = 11;
     private const int nPanelY = 23;
     private const float minXpanel = -2.2f;
@@ -316,7 +316,7 @@ public class Init : MonoBehaviour
             Vector3 pos = (Vector3)Cfig.l;
             if ((float)Math.Round(pos.y + BottomYfig(), 1) > minYpanel)
             {
-                pos.y = (float)Math.Round(pos.y - d, 1);
+                pos.y = (float)Math.Round(pos.y - step, 1);
                 Cfig.l = pos;
                 (Cfig.k as GameObject).transform.position = pos;
             }
@@ -340,7 +340,7 @@ public class Init : MonoBehaviour
             Vector3 pos = (Vector3)Cfig.l;
             if ((float)Math.Round(pos.x + LeftXfig(), 1) > minXpanel)
             {
-                pos.x = (float)Math.Round(pos.x - d, 1);
+                pos.x = (float)Math.Round(pos.x - step, 1);
                 Cfig.l = pos;
                 (Cfig.k as GameObject).transform.position = pos;
             }
@@ -359,7 +359,7 @@ public class Init : MonoBehaviour
             Vector3 pos = (Vector3)Cfig.l;
             if ((float)Math.Round(pos.x + RightXfig(), 1) < maxXpanel)
             {
-                pos.x = (float)Math.Round(pos.x + d, 1);
+                pos.x = (float)Math.Round(pos.x + step, 1);
                 Cfig.l = pos;
                 (Cfig.k as GameObject).transform.position = pos;
             }
@@ -492,11 +492,11 @@ public class Init : MonoBehaviour
                     {
                         return false;
                     }
-                    if (((float)Math.Round(v2f.x + d, 1) == v2s.x) & (v2f.y == v2s.y))
+                    if (((float)Math.Round(v2f.x + step, 1) == v2s.x) & (v2f.y == v2s.y))
                     {
                         return false;
                     }
-                    if (((float)Math.Round(v2f.x - d, 1) == v2s.x) & (v2f.y == v2s.y))
+                    if (((float)Math.Round(v2f.x - step, 1) == v2s.x) & (v2f.y == v2s.y))
                     {
                         return false;
                     }
@@ -523,11 +523,11 @@ public class Init : MonoBehaviour
                     {
                         return false;
                     }
-                    if (((float)Math.Round(v2f.y + d, 1) == v2s.y) & (v2f.x == v2s.x))
+                    if (((float)Math.Round(v2f.y + step, 1) == v2s.y) & (v2f.x == v2s.x))
                     {
                         return false;
                     }
-                    if (((float)Math.Round(v2f.y - d, 1) == v2s.y) & (v2f.x == v2s.x))
+                    if (((float)Math.Round(v2f.y - step, 1) == v2s.y) & (v2f.x == v2s.x))
                     {
                         return false;
                     }
@@ -555,11 +555,11 @@ public class Init : MonoBehaviour
                     {
                         return false;
                     }
-                    if (((float)Math.Round(v2f.y + d, 1) == v2s.y) & (v2f.x == v2s.x))
+                    if (((float)Math.Round(v2f.y + step, 1) == v2s.y) & (v2f.x == v2s.x))
                     {
                         return false;
                     }
-                    if (((float)Math.Round(v2f.y - d, 1) == v2s.y) & (v2f.x == v2s.x))
+                    if (((float)Math.Round(v2f.y - step, 1) == v2s.y) & (v2f.x == v2s.x))
                     {
                         return false;
                     }
