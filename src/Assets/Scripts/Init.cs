@@ -19,7 +19,7 @@ public class Init : MonoBehaviour
     private const float level8 = 80f;
     private const float level9 = 90f;
     private static readonly Vector3 beginCamera = new Vector3(0f, 0f, -10f);
-    private static readonly Vector3 s = new Vector3(2.5f, 2.5f, 0f);
+    private static readonly Vector3 scaleFig = new Vector3(2.5f, 2.5f, 0f);
     private static readonly Vector3 startPosFig = new Vector3(0f, 4.8f, 0f);
     private static readonly Vector3 heapPosFig = new Vector3(100f, 10f, 0f);
     public static List<byte[]> LstCif = new List<byte[]> { Res.c0, Res.c1, Res.c2, Res.c3, Res.c4, Res.c5, Res.c6, Res.c7, Res.c8, Res.c9 };
@@ -772,7 +772,7 @@ public class Init : MonoBehaviour
                 text = t_name,
                 t = t,
                 n = 0,
-                k = GO.CreateSprite(t_name, Res.f1, startPosFig, s, false),
+                k = GO.CreateSprite(t_name, Res.f1, startPosFig, scaleFig, false),
                 l = startPosFig,
                 LstC = Clst.LstC
             };
@@ -784,7 +784,7 @@ public class Init : MonoBehaviour
                 text = t_name,
                 t = t,
                 n = 0,
-                k = GO.CreateSprite(t_name, Res.f2, startPosFig, s, false),
+                k = GO.CreateSprite(t_name, Res.f2, startPosFig, scaleFig, false),
                 l = startPosFig,
                 LstC = Clst.LstC
             };
@@ -796,7 +796,7 @@ public class Init : MonoBehaviour
                 text = t_name,
                 t = t,
                 n = 0,
-                k = GO.CreateSprite(t_name, Res.f3, startPosFig, s, false),
+                k = GO.CreateSprite(t_name, Res.f3, startPosFig, scaleFig, false),
                 l = startPosFig,
                 LstC = Clst.LstC
             };
@@ -808,7 +808,7 @@ public class Init : MonoBehaviour
                 text = t_name,
                 t = t,
                 n = 0,
-                k = GO.CreateSprite(t_name, Res.f4, startPosFig, s, false),
+                k = GO.CreateSprite(t_name, Res.f4, startPosFig, scaleFig, false),
                 l = startPosFig,
                 LstC = Clst.LstC
             };
