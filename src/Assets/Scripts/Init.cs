@@ -76,7 +76,7 @@ public class Init : MonoBehaviour
             CreateLstStepCenterPanel();
 
         }
-        catch (System.Exception e)
+        catch (System.Exception)
         {
             GO.ONrepStart();
         }
@@ -945,8 +945,7 @@ public class Init : MonoBehaviour
 
     void InitCamera()
     {
-        GameObject goCamera;
-        goCamera = GameObject.Find("Main Camera");
+        GameObject goCamera = GameObject.Find("Main Camera");
         if (goCamera == null)
         {
             throw new System.Exception("Camera is absent");
