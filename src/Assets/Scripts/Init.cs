@@ -893,11 +893,11 @@ public class Init : MonoBehaviour
 
     static List<Vector2> LstVector2(string type, ACL C)
     {
-        foreach (ACL Cfig in C.LstC)
+        foreach (ACL Cpart in C.LstC)
         {
-            if (Cfig.t == type)
+            if (Cpart.t == type)
             {
-                return Cfig.l as List<Vector2>;
+                return Cpart.l as List<Vector2>;
             }
         }
         return new List<Vector2>();
